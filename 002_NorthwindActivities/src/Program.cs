@@ -30,8 +30,8 @@ namespace NorthwindActivities
                 // Program ekrana bilgi verip sonlanır
                 wrt.WorkflowCompleted += new EventHandler<WorkflowCompletedEventArgs>(delegate(object sender, WorkflowCompletedEventArgs e)
                 {
-                    waitHandle.Set();
                     Console.WriteLine("İşlemler tamamlandı");
+                    waitHandle.Set();
                 });
                 
                 // Herhangi bir hata sonrası Workflow Sonlandığında tetiklenen bu event
