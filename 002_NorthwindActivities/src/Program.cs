@@ -54,7 +54,11 @@ namespace NorthwindActivities
 
                 // Yerleştireceğimiz workflow reader okuyucuda belirtilen 
                 // workflow ile yerleştirilir
-                WorkflowInstance wi = wrt.CreateWorkflow(xoReader);
+                WorkflowInstance wi;
+                using (xoReader)
+                {
+                    wi = wrt.CreateWorkflow(xoReader);
+                }
                 
                 // Workflow başlat
                 wi.Start();
