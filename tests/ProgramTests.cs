@@ -56,7 +56,7 @@ namespace NorthwindActivities
         [Fact]
         public void StartRunsShippedFlowThenReportsCompletion()
         {
-            string[] lines = RunMain(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../002_NorthwindActivities/bin/Debug"));
+            string[] lines = RunMain(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../NorthwindActivities/bin/Debug"));
 
             Assert.Equal(new[]
             {
